@@ -14,6 +14,7 @@ using OpenTK.Platform.Windows;
 
 using wgl = OpenTK.Platform.Windows.Wgl;
 using win32 = OpenTK.Platform.Windows.User32;
+using KeyPressEventArgs = System.Windows.Forms.KeyPressEventArgs;
 
 namespace GLSharp
 {

@@ -53,17 +53,17 @@ namespace GLSharp_template
 			this.glsControl1.Dock = System.Windows.Forms.DockStyle.Fill;
 			this.glsControl1.Location = new System.Drawing.Point (0, 0);
 			this.glsControl1.Name = "glsControl1";
-			this.glsControl1.PixelFormat.AccumBits = ((byte) (64));
-			this.glsControl1.PixelFormat.AlphaBits = ((byte) (8));
-			this.glsControl1.PixelFormat.AuxBuffers = ((byte) (4));
-			this.glsControl1.PixelFormat.ColorBits = ((byte) (32));
-			this.glsControl1.PixelFormat.DepthBits = ((byte) (24));
-			this.glsControl1.PixelFormat.DoubleBuffer = true;
-			this.glsControl1.PixelFormat.PixelType = GLSharp.PfdPixelType.Rgba;
-			this.glsControl1.PixelFormat.StencilBits = ((byte) (0));
-			this.glsControl1.PixelFormatAttribute.Acceleration = GLSharp.PFAAccelerationType.Full;
-			this.glsControl1.PixelFormatAttribute.SampleBuffers = 0;
-			this.glsControl1.PixelFormatAttribute.Samples = 0;
+			this.glsControl1.InitialGraphicsFormat.AccumBits = new GLSharp.GraphicsModeInfo.ColorFormatInfo (64);
+			this.glsControl1.InitialGraphicsFormat.ColorBits.AlphaBits = ((byte) (8));
+			this.glsControl1.InitialGraphicsFormat.AuxBuffers = 4;
+			this.glsControl1.InitialGraphicsFormat.ColorBits = new GLSharp.GraphicsModeInfo.ColorFormatInfo (8, 8, 8, 8);
+			this.glsControl1.InitialGraphicsFormat.DepthBits = 24;
+			this.glsControl1.InitialGraphicsFormat.DoubleBuffer = true;
+			this.glsControl1.InitialGraphicsFormat.ColorBits.Indexed = false;
+			this.glsControl1.InitialGraphicsFormat.StencilBits = 0;
+			this.glsControl1.InitialGraphicsFormat.Acceleration = GLSharp.GraphicsModeInfo.AccelerationMode.Full;
+			this.glsControl1.InitialGraphicsFormat.MultiSample = false;
+			this.glsControl1.InitialGraphicsFormat.Samples = 0;
 			this.glsControl1.Size = new System.Drawing.Size (400, 427);
 			this.glsControl1.TabIndex = 0;
 			//
@@ -75,6 +75,7 @@ namespace GLSharp_template
 			this.Controls.Add (this.glsControl1);
 			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.None;
 			this.Name = "Form1";
+			this.StartPosition = System.Windows.Forms.FormStartPosition.Manual;
 			this.Text = "Earth";
 			this.Load += new System.EventHandler (this.Form1_Load);
 			this.KeyDown += new System.Windows.Forms.KeyEventHandler (this.Form1_KeyDown);

@@ -1,0 +1,32 @@
+using System;
+
+using OpenTK.Graphics.OpenGL;
+
+namespace GLSharp
+{
+	/// <summary>
+	/// An OpenGL error reported by GL.GetError.
+	/// </summary>
+	public class GLException : Exception
+	{
+		ErrorCode error;
+
+		public GLException(ErrorCode error)
+			: base("OpenGL error: " + error.ToString())
+		{
+			this.error = error;
+		}
+
+		public ErrorCode ErrorCode
+		{
+			get { return error; }
+		}
+	}
+
+	/// <summary>
+	/// Rendering parameters that hold nothing.
+	/// </summary>
+	public class EmptyRenderingParams
+	{
+	}
+}
