@@ -29,8 +29,15 @@ static class Ui
 		control.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { e.GetType() }, null)
 			.Invoke(control, new object[] { e });
 
-	public static T Field<T>(object target, string name) =>
-		(T)target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
+	public static T Field<T>(object target, string name)
+	{
+		for (var type = target.GetType(); ; type = type.BaseType)
+		{
+			var field = type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance);
+			if (field != null)
+				return (T)field.GetValue(target);
+		}
+	}
 
 	public static Form Host(Control control, int width = 160, int height = 120)
 	{
