@@ -123,4 +123,52 @@ public class RenderingContextTests
 			second.Dispose();
 		}
 	}
+
+	[Fact]
+	public void RequestsBeyondTheMachineAreClippedAndMultisamplingFallsBack()
+	{
+		var control = new GLSControl();
+		control.InitialGraphicsFormat.MultiSample = true;
+		control.InitialGraphicsFormat.Samples = 16;
+		control.InitialGraphicsFormat.Stereo = true;
+		using (Ui.Host(control))
+		{
+			Assert.Equal(4, control.InitialGraphicsFormat.Samples);
+			Assert.False(control.InitialGraphicsFormat.Stereo);
+			Assert.False(control.Context.GraphicsMode.MultiSample, "the window's own format, which has no samples");
+		}
+	}
+
+	[Fact]
+	public void FormatsBecomeDescriptorsAndAttributes()
+	{
+		var mode = new GraphicsModeInfo { DepthBits = 24, Stereo = true };
+		var pfd = mode.ToPfd();
+		Assert.Equal(PfdPixelFormat.DRAW_TO_WINDOW | PfdPixelFormat.SUPPORT_GDI | PfdPixelFormat.SUPPORT_OPENGL
+			| PfdPixelFormat.DOUBLEBUFFER | PfdPixelFormat.STEREO | PfdPixelFormat.GENERIC_ACCELERATED, pfd.Flags);
+		Assert.Equal(32, pfd.ColorBits);
+		Assert.Equal(24, pfd.DepthBits);
+		var pfa = mode.ToPfa();
+		Assert.Equal(24, pfa.ColorBits);
+		Assert.Equal(PFAAccelerationType.FullAcceleration, pfa.Acceleration);
+	}
+
+	class Garbage : IGLResource
+	{
+		public void Dispose() { }
+	}
+
+	[Fact]
+	public void GarbageNeedsACanThatTakesIt()
+	{
+		Wgl.wglMakeCurrent(System.IntPtr.Zero, System.IntPtr.Zero);
+		Assert.Throws<System.InvalidOperationException>(() => new GLResourceGarbageManager());
+		Assert.Throws<System.ArgumentNullException>(() => new GLResourceGarbageManager((RenderingContext)null));
+		var can = new GLResourceGarbageCan();
+		var manager = new GLResourceGarbageManager(can);
+		Assert.True(manager.CollectAsGarbage(new Garbage()));
+		can.Enabled = false;
+		Assert.False(manager.CollectAsGarbage(new Garbage()));
+		Assert.Single(can.Garbages);
+	}
 }
