@@ -64,7 +64,7 @@ namespace OpenTK.Platform.Windows
 		/// The driver's function named as the delegate type, or null when the driver lacks it.
 		/// Needs a current context.
 		/// </summary>
-		public static T GetProc<T>() where T : class
+		internal static T GetProc<T>() where T : class
 		{
 			IntPtr address = wglGetProcAddress(typeof(T).Name);
 			if (address == IntPtr.Zero)
