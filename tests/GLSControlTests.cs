@@ -86,11 +86,12 @@ public class GLSControlTests
 		scene.FrameController = fps;
 		var control = new GLSControl { RenderingScene = scene };
 		var form = Ui.Host(control);
-		scene.Frames = 0;
 		fps.StartAsync();
+		Ui.Pump(300);
+		scene.Frames = 0;
 		Ui.Pump(1000);
 		Assert.InRange(scene.Frames, 14, 24);
-		Assert.InRange(fps.CurrentFrameTime, 800, 1100);
+		Assert.InRange(fps.CurrentFrameTime, 1100, 1400);
 
 		// Frames slower than the rate are drawn one after another, never queued up.
 		scene.FrameDelay = 100;

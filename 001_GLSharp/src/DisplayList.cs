@@ -10,7 +10,6 @@ namespace GLSharp
 	/// </summary>
 	public class DisplayList : IGLResource
 	{
-		string name;
 		int list;
 		RenderingContext context;
 
@@ -19,14 +18,8 @@ namespace GLSharp
 		/// </summary>
 		public DisplayList(string name)
 		{
-			this.name = name;
 			context = RenderingContext.GetCurrentContext();
 			list = GL.GenLists(1);
-		}
-
-		public string Name
-		{
-			get { return name; }
 		}
 
 		public void NewList(ListMode mode)

@@ -9,17 +9,9 @@ namespace GLSharp
 	/// </summary>
 	public class GLException : Exception
 	{
-		ErrorCode error;
-
 		public GLException(ErrorCode error)
 			: base("OpenGL error: " + error.ToString())
 		{
-			this.error = error;
-		}
-
-		public ErrorCode ErrorCode
-		{
-			get { return error; }
 		}
 	}
 

@@ -36,7 +36,8 @@ namespace GLSharp
 		ContextAttribs attributes;
 		GraphicsContext glContext;
 		GLResourceGarbageCan garbages = new GLResourceGarbageCan();
-		bool swapControlSupported;
+		wgl.wglSwapIntervalEXT swapInterval;
+		wgl.wglGetSwapIntervalEXT getSwapInterval;
 
 		[DllImport("kernel32.dll", CharSet = CharSet.Ansi)]
 		static extern IntPtr GetModuleHandle(string lpModuleName);
@@ -110,8 +111,8 @@ namespace GLSharp
 			attributes = new ContextAttribs(int.Parse(version[0]), int.Parse(version[1]),
 				arb ? attribs.Flags : wgl.ContextAttribFlag.None,
 				arb ? attribs.Profiles : wgl.ContextAttribProfileMask.Default);
-			swapControlSupported = wgl.GetProc<wgl.wglSwapIntervalEXT>() != null
-				&& wgl.GetProc<wgl.wglGetSwapIntervalEXT>() != null;
+			swapInterval = wgl.GetProc<wgl.wglSwapIntervalEXT>();
+			getSwapInterval = wgl.GetProc<wgl.wglGetSwapIntervalEXT>();
 		}
 
 		/// <summary>
@@ -164,7 +165,7 @@ namespace GLSharp
 
 		public bool SwapControlSupported
 		{
-			get { return swapControlSupported; }
+			get { return swapInterval != null && getSwapInterval != null; }
 		}
 
 		/// <summary>
@@ -173,11 +174,11 @@ namespace GLSharp
 		/// </summary>
 		public int SwapInterval
 		{
-			get { return swapControlSupported ? wgl.GetProc<wgl.wglGetSwapIntervalEXT>()() : 0; }
+			get { return SwapControlSupported ? getSwapInterval() : 0; }
 			set
 			{
-				if (swapControlSupported)
-					wgl.GetProc<wgl.wglSwapIntervalEXT>()(value);
+				if (SwapControlSupported)
+					swapInterval(value);
 			}
 		}
 

@@ -87,8 +87,6 @@ namespace OpenTK.Platform.Windows
 		public enum MmError : uint
 		{
 			NoError = 0,
-			BadDeviceID = 2,
-			NoDriver = 6,
 			JoyErrParms = 165,
 			JoyErrNoCanDo = 166,
 			JoyErrUnplugged = 167,

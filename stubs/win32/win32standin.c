@@ -118,7 +118,7 @@ static int format_attrib(int n, int attr, int *value)
 	vi = &all[n - 1];
 	switch (attr) {
 	case 0x2001: *value = config(vi, GLX_USE_GL); break;             /* DRAW_TO_WINDOW */
-	case 0x2002: case 0x2005: case 0x200F: *value = 0; break;        /* BITMAP, SYSTEM_PALETTE, GDI */
+	case 0x2002: case 0x2005: *value = 0; break;                     /* BITMAP, SYSTEM_PALETTE */
 	case 0x2003: *value = config(vi, GLX_CONFIG_CAVEAT) == GLX_SLOW_CONFIG ? 0x2025 : 0x2027; break;
 	case 0x2004: *value = !config(vi, GLX_RGBA); break;              /* NEED_PALETTE */
 	case 0x2010: *value = config(vi, GLX_USE_GL); break;             /* SUPPORT_OPENGL */
