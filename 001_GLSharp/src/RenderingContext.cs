@@ -59,13 +59,19 @@ namespace GLSharp
 			hdc = win32.GetDC(hwnd);
 			PixelFormatDescriptor pfd = format.ToPfd();
 
-			var choose = format.MultiSample ? wgl.GetProc<wgl.wglChoosePixelFormatARB>() : null;
-			if (choose != null)
+			// The ARB choice needs a current context, so a throwaway one is made on another window:
+			// the pixel format of this one can be set only once.
+			if (format.MultiSample)
 			{
-				int[] found = new int[1];
-				uint count;
-				if (choose(hdc, format.ToPfa().ToAttribList(), null, 1, found, out count) && count > 0)
-					formatIndex = found[0];
+				using (var dispose = new Control())
+				using (new RenderingContext(dispose))
+				{
+					var choose = wgl.GetProc<wgl.wglChoosePixelFormatARB>();
+					int[] found = new int[1];
+					uint count;
+					if (choose != null && choose(hdc, format.ToPfa().ToAttribList(), null, 1, found, out count) && count > 0)
+						formatIndex = found[0];
+				}
 			}
 			if (formatIndex == 0)
 				formatIndex = Gdi32.ChoosePixelFormat(hdc, pfd);

@@ -370,6 +370,9 @@ static int has_glx_extension(const char *name)
 void *wglGetProcAddress(const char *name)
 {
 	int swap = has_glx_extension("GLX_EXT_swap_control") || has_glx_extension("GLX_MESA_swap_control");
+	/* As on Windows, the WGL extensions are given only while a context is current. */
+	if (!strncmp(name, "wgl", 3) && !current)
+		return NULL;
 	if (!strcmp(name, "wglCreateContextAttribsARB"))
 		return has_glx_extension("GLX_ARB_create_context") ? (void *)wglCreateContextAttribsARB : NULL;
 	if (!strcmp(name, "wglGetPixelFormatAttribivARB"))
