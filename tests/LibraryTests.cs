@@ -154,6 +154,13 @@ public class DrawingTests
 	}
 
 	[Fact]
+	public void CharSizeHasTheLayoutOfANativeSize()
+	{
+		Assert.Equal(8, System.Runtime.InteropServices.Marshal.SizeOf(typeof(CharSize)));
+		Assert.Equal(4, (int)System.Runtime.InteropServices.Marshal.OffsetOf(typeof(CharSize), "cy"));
+	}
+
+	[Fact]
 	public void LightIsPlacedAndSwitchedOn()
 	{
 		using (var control = new Control())

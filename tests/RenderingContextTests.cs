@@ -84,6 +84,13 @@ public class RenderingContextTests
 				Assert.Equal(pfas[i].DoubleBuffer, pfds[i].DoubleBuffer);
 				Assert.Equal(pfas[i].AccumBits, pfds[i].AccumBits);
 			}
+
+			// With no context current the attributes are out of reach and the descriptors are read.
+			var byAttributes = GraphicsModeInfo.GetAllGraphicsMode(rc);
+			Wgl.wglMakeCurrent(System.IntPtr.Zero, System.IntPtr.Zero);
+			var byDescriptors = GraphicsModeInfo.GetAllGraphicsMode(rc);
+			Assert.Contains(byDescriptors, m => m.Acceleration == GraphicsModeInfo.AccelerationMode.No);
+			Assert.Equal(byAttributes.Select(m => m.Acceleration), byDescriptors.Select(m => m.Acceleration));
 		}
 	}
 

@@ -56,8 +56,8 @@ namespace GLSharp
 	[StructLayout(LayoutKind.Sequential)]
 	public struct CharSize
 	{
-		public long cx;
-		public long cy;
+		public int cx;
+		public int cy;
 	}
 	public enum DepthTexureMode
 	{

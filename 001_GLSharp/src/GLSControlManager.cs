@@ -536,6 +536,7 @@ falseの場合はInitialContextAttributesプロパティの値は無視され、
                 text.Append(context.GraphicsMode.ToString());
                 e.Graphics.DrawString(text.ToString(), font, brush, 200, 0.0f);
             }
+            brush.Dispose();
         }
 
         internal void OnClientSizeChanged(EventArgs e)
@@ -652,9 +653,8 @@ falseの場合はInitialContextAttributesプロパティの値は無視され、
 
         public virtual void OnDragOver(DragEventArgs drgevent)
         {
-            // Forwarded as OnDragEnter, not as a separate drag-over call.
             if (scene != null)
-                scene.OnDragEnter(drgevent);
+                scene.OnDragOver(drgevent);
         }
 
         public virtual void OnDragDrop(DragEventArgs drgevent)

@@ -366,7 +366,8 @@ namespace GLSharp
 				index, color, pfd.DepthBits, pfd.StencilBits, accum, 1,
 				pfd.DoubleBuffer, ((pfd.Flags & PfdPixelFormat.STEREO) == PfdPixelFormat.STEREO),
 				((pfd.Flags & PfdPixelFormat.NEED_SYSTEM_PALETTE) == PfdPixelFormat.NEED_SYSTEM_PALETTE), pfd.AuxBuffers,
-				((pfd.Flags & PfdPixelFormat.GENERIC_ACCELERATED) == PfdPixelFormat.GENERIC_ACCELERATED) ? AccelerationMode.Full : AccelerationMode.Full
+				((pfd.Flags & PfdPixelFormat.GENERIC_FORMAT) != PfdPixelFormat.GENERIC_FORMAT) ? AccelerationMode.Full :
+				((pfd.Flags & PfdPixelFormat.GENERIC_ACCELERATED) == PfdPixelFormat.GENERIC_ACCELERATED) ? AccelerationMode.Generic : AccelerationMode.No
 			));
 		}
 		internal static GraphicsModeInfo PfaToFormatInfo(PixelFormatAttributes pfa)

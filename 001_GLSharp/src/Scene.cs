@@ -94,6 +94,7 @@ namespace GLSharp
 		public virtual void OnGotFocus(EventArgs e) { }
 		public virtual void OnLostFocus(EventArgs e) { }
 		public virtual void OnDragEnter(DragEventArgs e) { }
+		public virtual void OnDragOver(DragEventArgs e) { }
 		public virtual void OnDragDrop(DragEventArgs e) { }
 		public virtual void OnDragLeave(EventArgs e) { }
 		public virtual void OnJoysticXYMoved(JoysticEventArgs e) { }
