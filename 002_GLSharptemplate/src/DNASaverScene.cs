@@ -116,7 +116,7 @@ namespace GLSharp_template
 			drawCylinder = new DisplayList ("Cylinder.Draw");
 			drawCylinder.NewList (OpenTK.Graphics.OpenGL.ListMode.Compile);
 			cy.Draw ();
-			drawSphere.EndList ();
+			drawCylinder.EndList ();
 			
 			// A cylinder of length 0 with an outer radius and a top radius of 0 draws as a flat
 			// cap for the open end of the rung cylinder.
@@ -136,6 +136,9 @@ namespace GLSharp_template
 		protected override void OnPreRemovedFromRenderingControl (EventArgs e)
 		{
 			drawSphere.Dispose ();
+			drawCylinder.Dispose ();
+			drawDisc.Dispose ();
+			fpsController.Stop ();
 		}
 
 

@@ -50,21 +50,26 @@ namespace GLSharp_template
 
                 // check if the data can be deserialized
 
-                if (serializer.CanDeserialize(xmlReader))
+                try
                 {
-                    // The serializer builds the object through the constructor, so any element
-                    // absent from the file keeps its default.
-                    settingsFromFile =  (Settings)serializer.Deserialize(xmlReader);
-                }
+                    if (serializer.CanDeserialize(xmlReader))
+                    {
+                        // The serializer builds the object through the constructor, so any element
+                        // absent from the file keeps its default.
+                        settingsFromFile =  (Settings)serializer.Deserialize(xmlReader);
+                    }
 
-                else
+                    else
+                    {
+                        // if file is wrong format save anyways
+                        needsSave = true;
+                    }
+                }
+                finally
                 {
-                    // if file is wrong format save anyways
-                    needsSave = true;
+                    xmlReader.Close();
+                    streamReader.Close();
                 }
-
-                xmlReader.Close();
-                streamReader.Close();
 
                 if (needsSave)
                 {
