@@ -314,11 +314,11 @@ falseの場合はInitialContextAttributesプロパティの値は無視され、
                 return;
             if (joy1 != null)
             {
-                bool result = joy1.Capture(handle, joysticPollingPeriod);
+                joy1.Capture(handle, joysticPollingPeriod);
             }
             if (joy2 != null)
             {
-                bool result = joy2.Capture(handle, joysticPollingPeriod);
+                joy2.Capture(handle, joysticPollingPeriod);
             }
         }
 

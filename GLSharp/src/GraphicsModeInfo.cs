@@ -100,14 +100,14 @@ namespace GLSharp
 				str = this.colorBits.ToString();
 			}
 
-			string mulitStr;
+			string multiStr;
 			if (this.multiSample)
 			{
-				mulitStr = (true).ToString() + ", " + this.samples.ToString();
+				multiStr = (true).ToString() + ", " + this.samples.ToString();
 			}
 			else
 			{
-				mulitStr = (false).ToString();
+				multiStr = (false).ToString();
 			}
 
 			return (string.Format(
@@ -122,7 +122,7 @@ namespace GLSharp
 				"Stereo Buffer : {8}\r\n" +
 				"Acceleration : {9}\r\n",
 				this.formatIndex.ToString(), str, this.depthBits.ToString(), this.stencilBits.ToString(),
-				this.accumBits.ToString(), this.doubleBuffer.ToString(), mulitStr,
+				this.accumBits.ToString(), this.doubleBuffer.ToString(), multiStr,
 				this.auxBuffers.ToString(), this.stereo.ToString(), this.acceleration.ToString()
 			));
 		}
@@ -271,7 +271,6 @@ namespace GLSharp
 				throw new ArgumentNullException("context");
 			}
 
-			int num = PixelFormatDescriptor.GetNumFormats(context.HDC);
 			// The attribute query is preferred when the context supports it. Otherwise the
 			// descriptor list is used.
 			if (PixelFormatAttributes.IsSupported(context))
@@ -298,9 +297,9 @@ namespace GLSharp
 		/// </summary>
 		public static IEnumerable<GraphicsModeInfo> AllGraphicsMode()
 		{
-			using (Control dispose = new Control())
+			using (Control control = new Control())
 			{
-				using (RenderingContext context = new RenderingContext(dispose))
+				using (RenderingContext context = new RenderingContext(control))
 				{
 					foreach (GraphicsModeInfo gInfo in AllGraphicsMode(context))
 					{
@@ -354,10 +353,10 @@ namespace GLSharp
 			// A colour-index descriptor carries only a total bit count, so the accumulation info
 			// is built the same way.
 			ColorFormatInfo color = (pfd.PixelType == PfdPixelType.COLORINDEX) ?
-				new ColorFormatInfo(true, (int)pfd.ColorBits) :
+				new ColorFormatInfo(true, pfd.ColorBits) :
 				new ColorFormatInfo(pfd.RedBits, pfd.GreenBits, pfd.BlueBits, pfd.AlphaBits);
 			ColorFormatInfo accum = (pfd.PixelType == PfdPixelType.COLORINDEX) ?
-				new ColorFormatInfo(true, (int)pfd.AccumBits) :
+				new ColorFormatInfo(true, pfd.AccumBits) :
 				new ColorFormatInfo(pfd.AccumRedBits, pfd.AccumGreenBits, pfd.AccumBlueBits, pfd.AccumAlphaBits);
 
 			// A descriptor carries no multisample data, so samples is 1, which means multisampling
@@ -501,9 +500,9 @@ namespace GLSharp
 		{
 			if (GraphicsModeInfo.maxFormatInfo == null)
 			{
-				using (var dispose = new Control())
+				using (var control = new Control())
 				{
-					using (RenderingContext context = new RenderingContext(dispose))
+					using (RenderingContext context = new RenderingContext(control))
 					{
 						// The context is made current before the formats are queried.
 						context.MakeCurrent();
@@ -852,15 +851,15 @@ namespace GLSharp
 			/// </summary>
 			public int CompareTo(ColorFormatInfo other)
 			{
-				int red1 = (int)this.redBits - (int)other.redBits;
-				int green1 = (int)this.greenBits - (int)other.greenBits;
-				int blue1 = (int)this.blueBits - (int)other.blueBits;
-				int alpha1 = (int)this.alphaBits - (int)other.alphaBits;
+				int red1 = this.redBits - other.redBits;
+				int green1 = this.greenBits - other.greenBits;
+				int blue1 = this.blueBits - other.blueBits;
+				int alpha1 = this.alphaBits - other.alphaBits;
 
-				int red2 = (int)this.redShift - (int)other.redShift;
-				int green2 = (int)this.greenShift - (int)other.greenShift;
-				int blue2 = (int)this.blueShift - (int)other.blueShift;
-				int alpha2 = (int)this.alphaShift - (int)other.alphaShift;
+				int red2 = this.redShift - other.redShift;
+				int green2 = this.greenShift - other.greenShift;
+				int blue2 = this.blueShift - other.blueShift;
+				int alpha2 = this.alphaShift - other.alphaShift;
 
 				if (red1 < 0) red1 = -red1;
 				if (red2 < 0) red2 = -red2;

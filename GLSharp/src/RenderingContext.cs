@@ -63,8 +63,8 @@ namespace GLSharp
 			// the pixel format of this one can be set only once.
 			if (format.MultiSample)
 			{
-				using (var dispose = new Control())
-				using (new RenderingContext(dispose))
+				using (var control = new Control())
+				using (new RenderingContext(control))
 				{
 					var choose = wgl.GetProc<wgl.wglChoosePixelFormatARB>();
 					int[] found = new int[1];
