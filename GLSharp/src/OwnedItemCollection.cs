@@ -57,11 +57,10 @@ namespace GLSharp
         {
             if (item.Owner != null)
             {
-                TOwner o = item.Owner;
                 // Removing from the previous owner's collection clears the item's owner and raises
                 // that collection's RemoveItem before this collection sets the new owner, so the
                 // item is never listed in two collections at once.
-                o.ItemCollection.Remove(item);
+                item.Owner.ItemCollection.Remove(item);
             }
             SetItemOwner(item, owner);
         }

@@ -663,10 +663,9 @@ namespace GLSharp
 		/// <returns></returns>
 		public float[] GetTransformedCoord(float[] coord)
 		{
-			float[] newCoord = Matrix.GetTransformedCoord(coord, GetTransformMatrix());
-			return newCoord;
+			return Matrix.GetTransformedCoord(coord, GetTransformMatrix());
 		}
-		// <summary>
+		/// <summary>
 		/// Transform the value of coord at this position.
 		/// </summary>
 		/// <param name="coord"></param>
