@@ -244,24 +244,21 @@ namespace GLSharp_template
 		/// </summary>
 		void CF_PNL_Helix1_Click (object sender, System.EventArgs e)
 		{
-			DialogResult d = colorDialog1.ShowDialog ();
-			if (d == DialogResult.OK) {
+			if (colorDialog1.ShowDialog () == DialogResult.OK) {
 				CF_PNL_Helix1.BackColor = colorDialog1.Color;
 			}
 		}
 		
 		void CF_PNL_Helix2_Click (object sender, System.EventArgs e)
 		{
-			DialogResult d = colorDialog1.ShowDialog ();
-			if (d == DialogResult.OK) {
+			if (colorDialog1.ShowDialog () == DialogResult.OK) {
 				CF_PNL_Helix2.BackColor = colorDialog1.Color;
 			}
 		}
 		
 		void CF_PNL_BgColor_Click (object sender, System.EventArgs e)
 		{
-			DialogResult d = colorDialog1.ShowDialog ();
-			if (d == DialogResult.OK) {
+			if (colorDialog1.ShowDialog () == DialogResult.OK) {
 				CF_PNL_BgColor.BackColor = colorDialog1.Color;
 			}
 		}

@@ -87,7 +87,7 @@ namespace GLSharp_template
 			
 			GL.Enable (EnableCap.Blend);
 			GL.BlendFunc (BlendingFactorSrc.SrcAlpha, BlendingFactorDest.OneMinusSrcAlpha);
-			GL.LightModel (LightModelParameter.LightModelLocalViewer, (int)1);
+			GL.LightModel (LightModelParameter.LightModelLocalViewer, 1);
 			
 			// OpenGL 用
 			SetProjection ();
@@ -120,10 +120,10 @@ namespace GLSharp_template
 			
 			// A cylinder of length 0 with an outer radius and a top radius of 0 draws as a flat
 			// cap for the open end of the rung cylinder.
-			Cylinder cid = new Cylinder (qo, CylinderRadius, 0, 0, 18, 1);
+			Cylinder disc = new Cylinder (qo, CylinderRadius, 0, 0, 18, 1);
 			drawDisc = new DisplayList ("Disc.Draw");
 			drawDisc.NewList (OpenTK.Graphics.OpenGL.ListMode.Compile);
-			cid.Draw ();
+			disc.Draw ();
 			drawDisc.EndList ();
 
 			qo.Delete ();
